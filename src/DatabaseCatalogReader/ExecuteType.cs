@@ -1,0 +1,10 @@
+namespace DatabaseCatalogReader
+{
+    public enum ExecuteType
+    {
+        NonQuery,
+        SqlReader,
+        XmlReader,
+        Scalar
+    }
+}
