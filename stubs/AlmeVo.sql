@@ -45,4 +45,10 @@ BEGIN
     WHERE Id = userId;
 END //
 
+CREATE PROCEDURE Deposit(IN userId INT, INOUT amount DOUBLE)
+BEGIN
+    UPDATE Users SET Balance = Balance + amount WHERE Id = userId;
+    SET amount = amount * ROW_COUNT();
+END //
+
 DELIMITER ;

@@ -13,9 +13,9 @@ namespace DatabaseCatalogReader
         public ProcParameter(string name, string type, int length, string mode)
         {
             Name = name.StartsWith("@") ? name : "@" + name;
-            Type = Enum.Parse<SqlDbType>(type, true);
+            Type = Enum.TryParse(type == "numeric" ? "Decimal" : type, true, out SqlDbType parsed) ? parsed : SqlDbType.Variant;
             Length = length;
-            Direction = mode == "IN" ? ParameterDirection.Input : ParameterDirection.Output;
+            Direction = mode == "IN" ? ParameterDirection.Input : mode == "INOUT" ? ParameterDirection.InputOutput : ParameterDirection.Output;
         }
 
         public string ToNetType()
@@ -41,6 +41,7 @@ namespace DatabaseCatalogReader
                 case SqlDbType.VarBinary:
                 case SqlDbType.Image:
                 case SqlDbType.Timestamp: return "byte[]";
+                case SqlDbType.Variant: return "object";
                 default: return "string";
             }
         }

@@ -23,6 +23,8 @@ public class RenderClass
             if(n++ > 0) buf.Append(sep);
             if(parameter.Direction == ParameterDirection.Output)
                 buf.AppendFormat("out {0} {1}", parameter.ToNetType(), parameter.Name.Substring(1));
+            else if(parameter.Direction == ParameterDirection.InputOutput)
+                buf.AppendFormat("ref {0} {1}", parameter.ToNetType(), parameter.Name.Substring(1));
             else
                 buf.AppendFormat("{0} {1}", parameter.ToNetType(), parameter.Name.Substring(1));
         }
@@ -55,6 +57,7 @@ public class RenderClass
             "using System.Data;\r\n" +
             "using System.Data.SqlClient;\r\n" +
             "using System.Xml;\r\n" +
+            "using System.Xml.XPath;\r\n" +
             "\r\n" +
             "\r\n" +
             "namespace ");
@@ -81,16 +84,18 @@ public class RenderClass
             string ret = "void";
             string after = null;
             string execstmt = "cmd.ExecuteNonQuery();";
+            string use = "using(conn)";
             if(proc.ExecuteType == ExecuteType.SqlReader)
             {
                 ret = "SqlDataReader";
-                execstmt = "SqlDataReader reader = cmd.ExecuteReader();";
+                execstmt = "SqlDataReader reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);";
                 after = "return reader;";
+                use = "";
             }
             else if(proc.ExecuteType == ExecuteType.XmlReader)
             {
                 ret = "XmlReader";
-                execstmt = "XmlReader reader = cmd.ExecuteXmlReader();";
+                execstmt = "XmlReader reader; using(XmlReader xml = cmd.ExecuteXmlReader()) reader = new XPathDocument(xml, XmlSpace.Preserve).CreateNavigator().ReadSubtree();";
                 after = "return reader;";
             }
             else if(proc.ExecuteType == ExecuteType.Scalar)
@@ -109,7 +114,7 @@ public class RenderClass
             Writer.Write(")\r\n" +
                 "        {\r\n" +
                 "            SqlConnection conn = GetSqlConnection();\r\n" +
-                "            using(conn)\r\n" +
+                "            " + use + "\r\n" +
                 "            { \r\n" +
                 "                if(conn.State == ConnectionState.Closed)\r\n" +
                 "                    conn.Open();\r\n" +
@@ -132,7 +137,7 @@ public class RenderClass
                     "                param.Direction = ParameterDirection.");
                 Writer.Write(parameter.Direction);
                 Writer.Write(";\r\n");
-                if(parameter.Direction == ParameterDirection.Input)
+                if(parameter.Direction != ParameterDirection.Output)
                 {
                     Writer.Write("                param.Value = ");
                     Writer.Write(parameter.Name.Substring(1));
@@ -147,7 +152,7 @@ public class RenderClass
             Writer.Write("\r\n                \r\n");
 
             foreach(ProcParameter parameter in proc.GetParameters())
-            if(parameter.Direction == ParameterDirection.Output)
+            if(parameter.Direction != ParameterDirection.Input)
             {
                 Writer.Write(" ");
                 Writer.Write("                ");
@@ -173,12 +178,11 @@ public class RenderClass
             "\t\tpublic SqlDataReader GetReader(string query)\r\n" +
             "\t\t{\r\n" +
             "\t\t    SqlConnection conn = GetSqlConnection();\r\n" +
-            "            using(conn)\r\n" +
             "            {\r\n" +
             "\t\t\t\tif(conn.State == ConnectionState.Closed)\r\n" +
             "\t\t\t\t\tconn.Open();\r\n" +
             "\t\t\t\tSqlCommand cmd = new SqlCommand(query, conn);\r\n" +
-            "\t\t\t\treturn cmd.ExecuteReader();\r\n" +
+            "\t\t\t\treturn cmd.ExecuteReader(CommandBehavior.CloseConnection);\r\n" +
             "\t\t\t}\r\n" +
             "\t\t} \r\n" +
             "\t\t            \r\n" +
@@ -190,7 +194,7 @@ public class RenderClass
             "\t\t\t\tif(conn.State == ConnectionState.Closed)\r\n" +
             "\t\t\t\t\tconn.Open();\r\n" +
             "\t\t\t\tSqlCommand cmd = new SqlCommand(query, conn);\r\n" +
-            "\t\t\t\treturn cmd.ExecuteXmlReader();\r\n" +
+            "\t\t\t\treturn new XPathDocument(cmd.ExecuteXmlReader(), XmlSpace.Preserve).CreateNavigator().ReadSubtree();\r\n" +
             "\t\t\t}\r\n" +
             "\t\t}\r\n" +
             "\t\t\r\n" +

@@ -31,6 +31,15 @@ public class RenderClassTests
         Assert.Contains("changed = (int)cmd.Parameters[\"@changed\"].Value;", code);
         Assert.Contains("public void SaveUser(\n\t\t\tint userId,\n\t\t\tstring userName,", code);
         Assert.Contains("\t\t\tDateTime userBorn,\n\t\t\tbool userActive,\n\t\t\tdecimal userBalance)", code);
+        Assert.Contains("public void Deposit(int userId, ref object amount)", code);
+        Assert.Contains("ParameterDirection.InputOutput;\n                param.Value = amount;", code);
+        Assert.Contains("amount = (object)cmd.Parameters[\"@amount\"].Value;", code);
+        Assert.Contains("GetUsers(string userCity)\n        {\n            SqlConnection conn = GetSqlConnection();\n            \n", code);
+        Assert.Contains("reader = cmd.ExecuteReader(CommandBehavior.CloseConnection);", code);
+        Assert.Contains("using(XmlReader xml = cmd.ExecuteXmlReader()) reader = new XPathDocument(", code);
+        Assert.Contains("GetReader(string query)\n\t\t{\n\t\t    SqlConnection conn = GetSqlConnection();\n            {\n", code);
+        Assert.Contains("return cmd.ExecuteReader(CommandBehavior.CloseConnection);", code);
+        Assert.Contains("return new XPathDocument(cmd.ExecuteXmlReader(), XmlSpace.Preserve)", code);
     }
 
     [Fact]
