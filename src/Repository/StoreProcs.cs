@@ -8,7 +8,7 @@ public class RenderClass
 {
     private TextWriter Writer;
 
-    private string pp(ProcParameter[] Parameters)
+    private string FormatParameters(ProcParameter[] Parameters)
     {
         int n = 0;
         StringBuilder buf = new StringBuilder();
@@ -110,7 +110,7 @@ public class RenderClass
             Writer.Write(" ");
             Writer.Write(proc.Name);
             Writer.Write("(");
-            Writer.Write(pp(proc.GetParameters()));
+            Writer.Write(FormatParameters(proc.GetParameters()));
             Writer.Write(")\r\n" +
                 "        {\r\n" +
                 "            SqlConnection conn = GetSqlConnection();\r\n" +
