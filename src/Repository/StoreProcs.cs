@@ -45,7 +45,7 @@ public class RenderClass
         DatabaseCatalog cat = new DatabaseCatalog();
         if(!cat.IsConnected())
             throw new ApplicationException("No connection to database");
-        string cname = "AlmeVo.Repository.Module.Sql";
+        string namespaceName = "AlmeVo.Repository.Module.Sql";
         string name = cat.Name;
 
         Writer.Write("/* \r\n" +
@@ -61,7 +61,7 @@ public class RenderClass
             "\r\n" +
             "\r\n" +
             "namespace ");
-        Writer.Write(cname);
+        Writer.Write(namespaceName);
         Writer.Write("\r\n{\r\n    public class ");
         Writer.Write(name);
         Writer.Write("\r\n    { \r\n        string connString = \"");
